@@ -82,7 +82,7 @@ namespace NorlaRa.Controllers
             {
                 register.IPAddress = HttpContext.Connection.RemoteIpAddress.ToString();
                 var response = await _customerService.CustomerRegistration(register);
-                if (response.StatusCode == Domain.Site.Enums.ResponseStatus.Pass)
+                if (response.StatusCode == Domain.Site.Enums.ResponseStatus.SUCCESS)
                 {
                     var customer = new CustomerModel
                     {
@@ -166,7 +166,7 @@ namespace NorlaRa.Controllers
                 if (ModelState.IsValid)
                 {
                     var response = await _customerService.ChangePassword(customerID, password);
-                    if (response.StatusCode == Domain.Site.Enums.ResponseStatus.Pass)
+                    if (response.StatusCode == Domain.Site.Enums.ResponseStatus.SUCCESS)
                     {
                         NotificationService.SuccessNotification(response.ResponseMessage);
                         return RedirectToAction("login", "account");
