@@ -1,22 +1,22 @@
-using Microsoft.AspNetCore.Mvc.Testing;
 using System.Threading.Tasks;
 using Xunit;
 
 namespace NorlaRa.Tests
 {
-    public class PagesTests : IClassFixture<WebApplicationFactory<Program>>
+    [Collection("site")]
+    public class PagesTests
     {
-        private readonly WebApplicationFactory<Program> _factory;
+        private readonly SiteFixture _site;
 
-        public PagesTests(WebApplicationFactory<Program> factory)
+        public PagesTests(SiteFixture site)
         {
-            _factory = factory;
+            _site = site;
         }
 
         [Fact]
         public async Task HomeAndInformationalPagesRenderInTheLayout()
         {
-            var client = _factory.CreateClient();
+            var client = _site.Browser();
             foreach (var (path, title) in new[] { ("/", "Welcome to NorlaRa"), ("/aboutus", "About us"), ("/faqs", "FAQs"), ("/cookies", "Cookies"), ("/home/privacy", "Privacy") })
             {
                 var html = await client.GetStringAsync(path);

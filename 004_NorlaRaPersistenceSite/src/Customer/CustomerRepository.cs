@@ -126,8 +126,8 @@ namespace NorlaRa.Persistence.Site.Customer
                     oldPassword = password.OldPassword,
                     newPassword = password.NewPassword
                 };
-                // The procedure checks the old password itself; the result model carries its
-                // outcome.
+                // The procedure does not check the old password: its caller has checked the mailed
+                // verification code. The result model carries its outcome.
                 return await db.QuerySingleOrDefaultAsync<ResponseModel>(_ChangePassword, _params, commandType: CommandType.StoredProcedure);
             }
         }
