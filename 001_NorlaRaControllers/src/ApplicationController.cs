@@ -39,6 +39,20 @@ namespace NorlaRa.Controllers
         }
 
         [HttpGet]
+        public async Task<IActionResult> Packages(string destination)
+        {
+            var packages = await _visaService.GetPackages(destination);
+            return View(packages);
+        }
+
+        [HttpPost]
+        public IActionResult SelectPackage(int packageID)
+        {
+            _sessionHelper.SetSession("_seletepackage", packageID);
+            return RedirectToAction("travelerinfo", "application");
+        }
+
+        [HttpGet]
         public async Task<IActionResult> TravelerInfo()
         {
             int customerID = 0;
