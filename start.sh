@@ -7,7 +7,7 @@ dotnet build NorlaRa.slnx
 trap 'kill 0' EXIT
 dotnet stubs/SqlServer/bin/Debug/net10.0/SqlServer.dll --port 14330 Database/*.sql &
 dotnet stubs/PaymentGateway/bin/Debug/net10.0/PaymentGateway.dll --urls http://127.0.0.1:5081 &
-python3 -m aiosmtpd -n -l 127.0.0.1:2525 &
+/usr/bin/python3 -m aiosmtpd -n -l 127.0.0.1:2525 &
 sleep 2
 cd 001_NorlaRaControllers
 dotnet run --no-build --urls http://127.0.0.1:5080

@@ -3,6 +3,7 @@ using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Extensions.DependencyInjection;
 using netDumbster.smtp;
+using PaymentGatewayStub;
 using SqlServerStub;
 using System;
 using System.Collections.Generic;
@@ -18,8 +19,8 @@ using Xunit;
 namespace NorlaRa.Tests
 {
     /// <summary>
-    /// The real site under TestServer, with the SQL Server stand-in loaded from Database/ and
-    /// netDumbster as its SMTP server. Shared by every test, which keep apart by their own data.
+    /// The real site under TestServer, with the SQL Server stand-in loaded from Database/, the
+    /// payment gateway stand-in and netDumbster as its SMTP server. Shared by every test, which keep apart by their own data.
     /// </summary>
     public class SiteFixture : WebApplicationFactory<Program>
     {
@@ -27,18 +28,26 @@ namespace NorlaRa.Tests
 
         public TdsServer SqlServer { get; }
         public SimpleSmtpServer Smtp { get; }
+        public GatewayApp Gateway { get; }
+        public string GatewayUrl { get; }
 
         public SiteFixture()
         {
             SqlServer = new TdsServer(0, Directory.GetFiles(Path.Combine(Root, "Database"), "*.sql"));
             SqlServer.Start();
             Smtp = SimpleSmtpServer.Start(FreePort());
+            GatewayUrl = $"http://127.0.0.1:{FreePort()}";
+            Gateway = new GatewayApp(new[] { "--urls", GatewayUrl });
+            Gateway.App.StartAsync().GetAwaiter().GetResult();
         }
 
         protected override void ConfigureWebHost(IWebHostBuilder builder)
         {
             builder.UseSetting("ConnectionStrings:NorlaRaConnection", $"Server=127.0.0.1,{SqlServer.Port};Database=NorlaRa;User Id=test;Password=test;Encrypt=False");
             builder.UseSetting("EmailConfiguration:Port", Smtp.Configuration.Port.ToString());
+            builder.UseSetting("PaymentGateway:AccessTokenURL", GatewayUrl + "/identity/auth/access-token");
+            builder.UseSetting("PaymentGateway:CreateOrderURL", GatewayUrl + "/transactions/outlets/{0}/orders");
+            builder.UseSetting("PaymentGateway:CaptureOrderURL", GatewayUrl + "/transactions/outlets/{0}/orders/{1}");
             // TestServer gives a request no RemoteIpAddress; a browser's request has one.
             builder.ConfigureServices(services => services.AddSingleton<IStartupFilter>(new RemoteAddressFilter()));
         }
@@ -85,6 +94,7 @@ namespace NorlaRa.Tests
             base.Dispose(disposing);
             SqlServer.Stop();
             Smtp.Stop();
+            Gateway.App.StopAsync().GetAwaiter().GetResult();
         }
 
         private static int FreePort()

@@ -1,0 +1,121 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using Xunit;
+
+namespace NorlaRa.Tests
+{
+    /// <summary>
+    /// Register, log in, log out and recover the password, over HTTP, with the mails they send.
+    /// </summary>
+    [Collection("site")]
+    public class AccountJobsTests
+    {
+        private readonly SiteFixture _site;
+
+        public AccountJobsTests(SiteFixture site)
+        {
+            _site = site;
+        }
+
+        private static Dictionary<string, string> Registration(string email, string mobile, string password = "secret1")
+        {
+            return new Dictionary<string, string> { ["FirstName"] = "Ada", ["LastName"] = "Account", ["EmailId"] = email, ["Password"] = password, ["DialCode"] = "44", ["MobileNumber"] = mobile };
+        }
+
+        private static Task<HttpResponseMessage> LogIn(HttpClient client, string username, string password, string returnUrl = "")
+        {
+            return SiteFixture.PostFormAsync(client, "/account/login", "/account/login" + returnUrl, new Dictionary<string, string> { ["Username"] = username, ["Password"] = password });
+        }
+
+        [Fact]
+        public async Task RegisteringSignsInAndMailsAWelcome()
+        {
+            var client = _site.Browser(followRedirects: false);
+
+            var response = await SiteFixture.PostFormAsync(client, "/account/register", "/account/register", Registration("welcome@account.test", "7100001"));
+
+            Assert.Equal("/", response.Headers.Location.OriginalString);
+            Assert.Contains("Hello, Ada", await client.GetStringAsync("/"));
+            var mail = Assert.Single(await _site.MailsTo("welcome@account.test"));
+            Assert.Contains("Welcome to NorlaRa, Ada Account", mail);
+        }
+
+        [Fact]
+        public async Task RegistrationIsRefusedForInvalidFieldsAndAnAccountThatExists()
+        {
+            var client = _site.Browser();
+            await SiteFixture.PostFormAsync(_site.Browser(), "/account/register", "/account/register", Registration("exists@account.test", "7200001"));
+
+            var invalid = await SiteFixture.PostFormAsync(client, "/account/register", "/account/register", Registration("short@account.test", "72x", "abc"));
+            var html = await invalid.Content.ReadAsStringAsync();
+            Assert.Contains("The Password must be at least 5 characters long.", html);
+            Assert.Contains("Please enter valid Number", html);
+
+            var exists = await SiteFixture.PostFormAsync(client, "/account/register", "/account/register", Registration("exists@account.test", "7200002"));
+            Assert.Contains("alert-error\">An account with this email address or mobile number exists already.", await exists.Content.ReadAsStringAsync());
+            Assert.DoesNotContain("Hello, Ada", await client.GetStringAsync("/"));
+        }
+
+        [Fact]
+        public async Task LogInRefusesAWrongPasswordOrAnEmptyFieldAndSendsOnToTheReturnUrl()
+        {
+            await SiteFixture.PostFormAsync(_site.Browser(), "/account/register", "/account/register", Registration("login@account.test", "7300001"));
+            var client = _site.Browser(followRedirects: false);
+
+            var wrong = await LogIn(client, "login@account.test", "wrong-password");
+            Assert.Contains("Invalid email address/username or password.", await wrong.Content.ReadAsStringAsync());
+            var empty = await LogIn(client, "login@account.test", "");
+            Assert.Contains("Password field is required.", await empty.Content.ReadAsStringAsync());
+
+            var right = await LogIn(client, "7300001", "secret1", "?ReturnUrl=%2Fapplication%2Ftrack");
+            Assert.Equal("/application/track", right.Headers.Location.OriginalString);
+            Assert.Contains("Hello, Ada", await client.GetStringAsync("/"));
+        }
+
+        [Fact]
+        public async Task LogOutSignsTheCustomerOut()
+        {
+            var client = _site.Browser();
+            await SiteFixture.PostFormAsync(client, "/account/register", "/account/register", Registration("logout@account.test", "7400001"));
+            Assert.Contains("Hello, Ada", await client.GetStringAsync("/"));
+
+            await SiteFixture.PostFormAsync(client, "/", "/account/logout", new Dictionary<string, string>());
+
+            Assert.Contains("href=\"/account/login\"", await client.GetStringAsync("/"));
+        }
+
+        [Fact]
+        public async Task RecoverMailsACodeThatAloneChangesThePassword()
+        {
+            await SiteFixture.PostFormAsync(_site.Browser(), "/account/register", "/account/register", Registration("recover@account.test", "7500001"));
+            var client = _site.Browser();
+
+            var form = await (await SiteFixture.PostFormAsync(client, "/account/recover", "/account/recover", new Dictionary<string, string> { ["Username"] = "recover@account.test" })).Content.ReadAsStringAsync();
+            var token = Regex.Match(form, "name=\"token\" value=\"([^\"]+)\"").Groups[1].Value;
+            var mail = (await _site.MailsTo("recover@account.test", 2)).First(m => m.Contains("verification code"));
+            var code = Regex.Match(mail, "<strong>(\\d{6})</strong>").Groups[1].Value;
+            Assert.Equal(6, code.Length);
+
+            var change = new Dictionary<string, string> { ["token"] = token, ["VerificationCode"] = code == "000000" ? "111111" : "000000", ["NewPassword"] = "renewed1" };
+            var refused = await (await client.PostAsync("/account/changepassword", Form(form, change))).Content.ReadAsStringAsync();
+            Assert.Contains("Invalid verification code.", refused);
+            Assert.Null(await _site.Get<NorlaRa.Infrastructure.Site.Customer.ICustomerService>().CustomerLogin("recover@account.test", "renewed1"));
+
+            change["VerificationCode"] = code;
+            var changed = await (await client.PostAsync("/account/changepassword", Form(refused, change))).Content.ReadAsStringAsync();
+            Assert.Contains("Your password has been changed.", changed);
+
+            var login = await LogIn(_site.Browser(followRedirects: false), "recover@account.test", "renewed1");
+            Assert.Equal("/", login.Headers.Location.OriginalString);
+        }
+
+        private static FormUrlEncodedContent Form(string page, Dictionary<string, string> fields)
+        {
+            fields["__RequestVerificationToken"] = Regex.Match(page, "name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]+)\"").Groups[1].Value;
+            return new FormUrlEncodedContent(fields);
+        }
+    }
+}
