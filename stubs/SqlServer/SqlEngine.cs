@@ -93,7 +93,7 @@ namespace SqlServerStub
         }
 
         /// <summary>
-        /// Runs a stored procedure; its return status is the last item's Count.
+        /// Runs a stored procedure, with its parameters matched by name as SQL Server matches them.
         /// </summary>
         public List<StatementResult> ExecuteProcedure(string name, IDictionary<string, object> parameters, out int returnStatus)
         {
@@ -361,7 +361,8 @@ namespace SqlServerStub
             switch ((type as SqlDataTypeReference)?.SqlDataTypeOption)
             {
                 case SqlDataTypeOption.Bit:
-                    return Convert.ToBoolean(value is string s ? (object)(s == "1" || s.Equals("true", StringComparison.OrdinalIgnoreCase)) : value) ? 1L : 0L;
+                    var isSet = value is string text ? text == "1" || text.Equals("true", StringComparison.OrdinalIgnoreCase) : Convert.ToBoolean(value);
+                    return isSet ? 1L : 0L;
                 case SqlDataTypeOption.Int:
                 case SqlDataTypeOption.BigInt:
                 case SqlDataTypeOption.SmallInt:

@@ -392,7 +392,7 @@ namespace SqlServerStub
                         WriteDone(w, doneToken, (ushort)(DoneMore | (result.Counted ? DoneCount : 0)), result.Command, result.Count);
                     }
                 }
-                catch (Exception ex) when (ex is SqlStubException || ex is Microsoft.Data.Sqlite.SqliteException || ex is InvalidOperationException || ex is FormatException || ex is InvalidCastException)
+                catch (Exception ex)
                 {
                     WriteError(w, ex.Message, isRpc ? DoneProc : Done);
                     return;
