@@ -100,22 +100,16 @@ namespace NorlaRa.Tests
             Assert.Equal(6, code.Length);
 
             var change = new Dictionary<string, string> { ["token"] = token, ["VerificationCode"] = code == "000000" ? "111111" : "000000", ["NewPassword"] = "renewed1" };
-            var refused = await (await client.PostAsync("/account/changepassword", Form(form, change))).Content.ReadAsStringAsync();
+            var refused = await (await client.PostAsync("/account/changepassword", SiteFixture.Form(form, change))).Content.ReadAsStringAsync();
             Assert.Contains("Invalid verification code.", refused);
             Assert.Null(await _site.Get<NorlaRa.Infrastructure.Site.Customer.ICustomerService>().CustomerLogin("recover@account.test", "renewed1"));
 
             change["VerificationCode"] = code;
-            var changed = await (await client.PostAsync("/account/changepassword", Form(refused, change))).Content.ReadAsStringAsync();
+            var changed = await (await client.PostAsync("/account/changepassword", SiteFixture.Form(refused, change))).Content.ReadAsStringAsync();
             Assert.Contains("Your password has been changed.", changed);
 
             var login = await LogIn(_site.Browser(followRedirects: false), "recover@account.test", "renewed1");
             Assert.Equal("/", login.Headers.Location.OriginalString);
-        }
-
-        private static FormUrlEncodedContent Form(string page, Dictionary<string, string> fields)
-        {
-            fields["__RequestVerificationToken"] = Regex.Match(page, "name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]+)\"").Groups[1].Value;
-            return new FormUrlEncodedContent(fields);
         }
     }
 }

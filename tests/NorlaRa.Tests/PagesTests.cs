@@ -23,6 +23,7 @@ namespace NorlaRa.Tests
                 Assert.Contains($"<h1>{title}</h1>", html);
                 Assert.Contains("href=\"/termsandconditions\"", html);
             }
+            Assert.Contains("An error occurred while processing your request.", await client.GetStringAsync("/home/error"));
         }
     }
 }

@@ -67,9 +67,16 @@ namespace NorlaRa.Tests
         /// </summary>
         public static async Task<HttpResponseMessage> PostFormAsync(HttpClient client, string page, string action, Dictionary<string, string> fields)
         {
-            var html = await client.GetStringAsync(page);
-            fields["__RequestVerificationToken"] = Regex.Match(html, "name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]+)\"").Groups[1].Value;
-            return await client.PostAsync(action, new FormUrlEncodedContent(fields));
+            return await client.PostAsync(action, Form(await client.GetStringAsync(page), fields));
+        }
+
+        /// <summary>
+        /// The fields with the antiforgery token of the page they are posted from.
+        /// </summary>
+        public static FormUrlEncodedContent Form(string page, Dictionary<string, string> fields)
+        {
+            fields["__RequestVerificationToken"] = Regex.Match(page, "name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]+)\"").Groups[1].Value;
+            return new FormUrlEncodedContent(fields);
         }
 
         /// <summary>
