@@ -45,7 +45,7 @@ namespace NorlaRa.Controllers
                     NotificationService.ErrorNotification("Invalid email address/username or password.");
                 else
                 {
-                    _authenticationHelper.SignIn(customer, true);
+                    await _authenticationHelper.SignIn(customer, true);
 
                     var returnUrl = "";
                     if (Url.IsLocalUrl(ReturnUrl) && ReturnUrl.Length > 1 && ReturnUrl.StartsWith("/") && !ReturnUrl.StartsWith("//") && !ReturnUrl.StartsWith("/\\"))
@@ -94,7 +94,7 @@ namespace NorlaRa.Controllers
                         Password = register.Password,
                         CustomerID = Convert.ToInt32(response.ResponseData)
                     };
-                    _authenticationHelper.SignIn(customer, true);
+                    await _authenticationHelper.SignIn(customer, true);
                     _notificationHelper.CustomerRegistration(customer);
 
                     var returnUrl = "";
@@ -119,9 +119,9 @@ namespace NorlaRa.Controllers
 
         [HttpPost]
         [ValidateAntiForgeryToken]
-        public IActionResult Logout()
+        public async Task<IActionResult> Logout()
         {
-            _authenticationHelper.SignOut();
+            await _authenticationHelper.SignOut();
             HttpContext.Session.Clear();
             return RedirectToAction("index", "home");
         }

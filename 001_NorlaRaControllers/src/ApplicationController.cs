@@ -90,7 +90,7 @@ namespace NorlaRa.Controllers
                 };
                 customerID = await _customerService.GuestLogin(customer);
                 customer.CustomerID = customerID;
-                _authenticationHelper.SignIn(customer, true);
+                await _authenticationHelper.SignIn(customer, true);
             }
 
             if(tourist.ApplicationID > 0 && tourist.TouristID == 0)

@@ -41,6 +41,7 @@ namespace NorlaRa.Tests
             Assert.Contains("Hello, Ada", await client.GetStringAsync("/"));
             var mail = Assert.Single(await _site.MailsTo("welcome@account.test"));
             Assert.Contains("Welcome to NorlaRa, Ada Account", mail);
+            Assert.DoesNotContain("secret1", mail);
         }
 
         [Fact]

@@ -5,6 +5,7 @@ using NorlaRa.Domain.Site.Models.Customer;
 using System;
 using System.Collections.Generic;
 using System.Security.Claims;
+using System.Threading.Tasks;
 
 namespace NorlaRa.WebUtility.Services.Authentication
 {
@@ -18,7 +19,7 @@ namespace NorlaRa.WebUtility.Services.Authentication
             _httpContextAccessor = httpContextAccessor;
         }
 
-        public async void SignIn(CustomerModel customer, bool isPersistent)
+        public async Task SignIn(CustomerModel customer, bool isPersistent)
         {
                 if (customer == null)
                 throw new ArgumentNullException(nameof(customer));
@@ -28,7 +29,7 @@ namespace NorlaRa.WebUtility.Services.Authentication
                 {
                     new Claim(ClaimTypes.NameIdentifier, customer.CustomerID.ToString(),ClaimValueTypes.Integer32,AuthenticationDefaults.ClaimsIssuer),
                     new Claim(ClaimTypes.Name, customer.FirstName+" "+customer.LastName,ClaimValueTypes.String,AuthenticationDefaults.ClaimsIssuer),
-                    new Claim(ClaimTypes.Email, customer.EmailId,ClaimTypes.Email,AuthenticationDefaults.ClaimsIssuer)
+                    new Claim(ClaimTypes.Email, customer.EmailId,ClaimValueTypes.String,AuthenticationDefaults.ClaimsIssuer)
                 },
                  AuthenticationDefaults.AuthenticationScheme));
 
@@ -43,7 +44,7 @@ namespace NorlaRa.WebUtility.Services.Authentication
             _cachedCustomer = customer;
         }
 
-        public async void SignOut()
+        public async Task SignOut()
         {
             _cachedCustomer = null;
             await _httpContextAccessor.HttpContext.SignOutAsync("Cookies");
@@ -80,7 +81,7 @@ namespace NorlaRa.WebUtility.Services.Authentication
                     StringComparison.OrdinalIgnoreCase));
             if (customerIdClaim != null)
             {
-                var arrName = customerIdClaim.Value.Split(' ');
+                var arrName = customerIdClaim.Value.Split(' ', 2);
                 customer.FirstName = arrName.Length > 0 ? arrName[0] : "";
                 customer.LastName = arrName.Length > 1 ? arrName[1] : "";
             }

@@ -1,11 +1,12 @@
 using NorlaRa.Domain.Site.Models.Customer;
+using System.Threading.Tasks;
 
 namespace NorlaRa.WebUtility.Services.Authentication
 {
     public interface IAuthenticationHelper
     {
-        void SignIn(CustomerModel customer, bool isPersistent);
-        void SignOut();
+        Task SignIn(CustomerModel customer, bool isPersistent);
+        Task SignOut();
         CustomerModel GetAuthenticatedAdminUser();
         bool IsUserAuthenticated { get; }
         int CustomerID { get; }

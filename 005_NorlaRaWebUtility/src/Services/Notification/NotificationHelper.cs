@@ -28,7 +28,7 @@ namespace NorlaRa.WebUtility.Services.Notification
                 {"##EmailID##", customer.EmailId},
                 {"##CustomerName##", customer.FirstName+" "+ customer.LastName},
                 {"##MobileNumber##", "+"+customer.DialCode+customer.MobileNumber},
-                {"##Password##", customer.Password}
+                {"##Password##", "********"}
             };
 
             string mailText = File.ReadAllText(path);

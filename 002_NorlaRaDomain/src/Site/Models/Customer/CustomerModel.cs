@@ -1,7 +1,7 @@
 namespace NorlaRa.Domain.Site.Models.Customer
 {
     /// <summary>
-    /// A customer as the site signs in and mails; Password is set only when it is to be mailed.
+    /// A customer as the site signs in and mails; Password is set at registration only, and no mail shows it.
     /// </summary>
     public class CustomerModel
     {
