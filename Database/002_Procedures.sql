@@ -122,6 +122,9 @@ BEGIN
     SET NOCOUNT ON;
     DECLARE @packageID INT = JSON_VALUE(@json, '$.VisaPackageID');
     DECLARE @touristID INT = JSON_VALUE(@json, '$.TouristID');
+    -- Only the customer's own application: another's ID counts as none.
+    IF NOT EXISTS(SELECT ApplicationID FROM VisaApplication WHERE ApplicationID = @applicationID AND CustomerID = @customerID)
+        SET @applicationID = 0;
     IF @applicationID = 0
     BEGIN
         SELECT TOP 1 @applicationID = ApplicationID FROM VisaApplication

@@ -8,6 +8,7 @@ using NorlaRa.WebUtility.Controllers;
 using NorlaRa.WebUtility.Services.Authentication;
 using NorlaRa.WebUtility.Services.Notification;
 using System;
+using System.Collections.Concurrent;
 using System.Linq;
 using System.Threading.Tasks;
 
@@ -19,6 +20,8 @@ namespace NorlaRa.Controllers
         private readonly ICustomerService _customerService;
         private readonly IAuthenticationHelper _authenticationHelper;
         private readonly INotificationHelper _notificationHelper;
+        // Wrong verification codes since each customer's last code was mailed.
+        private static readonly ConcurrentDictionary<int, int> _wrongCodes = new ConcurrentDictionary<int, int>();
 
         public AccountController(IAuthenticationHelper authenticationHelper, ICustomerService customerService, INotificationHelper notificationHelper)
         {
@@ -148,6 +151,7 @@ namespace NorlaRa.Controllers
 
                 ViewBag.Token = customer.CustomerID.EncryptText();
                 await _customerService.UpdateVerificationCode(customer.CustomerID, code);
+                _wrongCodes.TryRemove(customer.CustomerID, out _);
                 return View("_ChangePassword");
             }
             return View();
@@ -160,7 +164,7 @@ namespace NorlaRa.Controllers
         {
             var customerID = Convert.ToInt32(token.DecryptText());
             var customer = await _customerService.GetCustomerByID(customerID);
-            if (customer.VerificationCode == VerificationCode)
+            if (!string.IsNullOrEmpty(customer.VerificationCode) && customer.VerificationCode == VerificationCode)
             {
                 password.OldPassword = "123456";
                 if (ModelState.IsValid)
@@ -181,8 +185,14 @@ namespace NorlaRa.Controllers
             else
             {
                 NotificationService.ErrorNotification("Invalid verification code. Please recheck and try again.");
-                ViewBag.Token = token;
+                // Five wrong codes void the code, so that it can't be guessed.
+                if (_wrongCodes.AddOrUpdate(customerID, 1, (id, count) => count + 1) >= 5)
+                {
+                    await _customerService.UpdateVerificationCode(customerID, null);
+                    NotificationService.ErrorNotification("Too many wrong codes: please ask for a new code.");
+                }
             }
+            ViewBag.Token = token;
             return View("_ChangePassword");
         }
     }

@@ -15,6 +15,7 @@ using NorlaRa.WebUtility.Services.Payment;
 using NorlaRa.WebUtility.Services.Session;
 using System;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 
 namespace NorlaRa.Controllers
@@ -105,28 +106,34 @@ namespace NorlaRa.Controllers
 
             #region upload documents
 
+            // Images only, each stored under a name of its own.
+            var imageTypes = new[] { ".jpg", ".jpeg", ".png", ".gif", ".webp" };
+            if (new[] { FilePhotograph, FilePassportFront, FilePassportBack }.Any(file => file != null && file.Length > 0 && !imageTypes.Contains(Path.GetExtension(file.FileName).ToLowerInvariant())))
+            {
+                return Json(new { IsError = true, Message = "Please upload the photograph and passport pages as JPG, PNG, GIF or WEBP images." });
+            }
             if (FilePhotograph != null && FilePhotograph.Length > 0)
             {
-                using (var stream = System.IO.File.Create(Path.Combine(Utility.RootPath, ApplicationFolders.CustomerDocument, Path.GetFileName(FilePhotograph.FileName))))
+                tourist.Photograph = Guid.NewGuid().ToString("N") + Path.GetExtension(FilePhotograph.FileName).ToLowerInvariant();
+                using (var stream = System.IO.File.Create(Path.Combine(Utility.RootPath, ApplicationFolders.CustomerDocument, tourist.Photograph)))
                 {
                     await FilePhotograph.CopyToAsync(stream);
-                    tourist.Photograph = Path.GetFileName(FilePhotograph.FileName);
                 }
             }
             if (FilePassportFront != null && FilePassportFront.Length > 0)
             {
-                using (var stream = System.IO.File.Create(Path.Combine(Utility.RootPath, ApplicationFolders.CustomerDocument, Path.GetFileName(FilePassportFront.FileName))))
+                tourist.PassportFrontPage = Guid.NewGuid().ToString("N") + Path.GetExtension(FilePassportFront.FileName).ToLowerInvariant();
+                using (var stream = System.IO.File.Create(Path.Combine(Utility.RootPath, ApplicationFolders.CustomerDocument, tourist.PassportFrontPage)))
                 {
                     await FilePassportFront.CopyToAsync(stream);
-                    tourist.PassportFrontPage = Path.GetFileName(FilePassportFront.FileName);
                 }
             }
             if (FilePassportBack != null && FilePassportBack.Length > 0)
             {
-                using (var stream = System.IO.File.Create(Path.Combine(Utility.RootPath, ApplicationFolders.CustomerDocument, Path.GetFileName(FilePassportBack.FileName))))
+                tourist.PassportBioPage = Guid.NewGuid().ToString("N") + Path.GetExtension(FilePassportBack.FileName).ToLowerInvariant();
+                using (var stream = System.IO.File.Create(Path.Combine(Utility.RootPath, ApplicationFolders.CustomerDocument, tourist.PassportBioPage)))
                 {
                     await FilePassportBack.CopyToAsync(stream);
-                    tourist.PassportBioPage = Path.GetFileName(FilePassportBack.FileName);
                 }
             }
             #endregion
@@ -134,9 +141,17 @@ namespace NorlaRa.Controllers
             return Json(new { Result = tourists, ResultCode = tourist.SubmitType, IsError = false });
         }
 
+        [Authorize]
         [HttpPost]
+        [ValidateAntiForgeryToken]
         public async Task<IActionResult> DeleteTourist(int touristID)
         {
+            // Only a traveller of the customer's own application, as the traveller page lists them.
+            var application = await _visaService.GetApplicationDetails(_authenticationHelper.CustomerID, _sessionHelper.GetSession<int>("_seletepackage"));
+            if (!application.Tourists.Exists(t => t.TouristID == touristID))
+            {
+                return Json(0);
+            }
             var response = await _visaService.DeleteTourist(touristID);
             return Json(response);
         }
@@ -183,8 +198,11 @@ namespace NorlaRa.Controllers
         public async Task<IActionResult> Capture(string @ref)
         {
             var networkPayment = await _paymentGatewayHelper.CaptureOrder(@ref);
-            var application = await _visaService.GetApplicationNotificationDetails(networkPayment.ApplicationID);
-            _notificationHelper.VisaApplication(application);
+            if (networkPayment.IsSuccess)
+            {
+                var application = await _visaService.GetApplicationNotificationDetails(networkPayment.ApplicationID);
+                _notificationHelper.VisaApplication(application);
+            }
             var isSuccess = await _visaService.PaymentResponse(networkPayment);
             return RedirectToAction("complete", "application", new { id = networkPayment.ApplicationID.EncryptText() });
         }

@@ -106,11 +106,44 @@ namespace NorlaRa.Tests
             Assert.Null(await _site.Get<NorlaRa.Infrastructure.Site.Customer.ICustomerService>().CustomerLogin("recover@account.test", "renewed1"));
 
             change["VerificationCode"] = code;
-            var changed = await (await client.PostAsync("/account/changepassword", SiteFixture.Form(refused, change))).Content.ReadAsStringAsync();
+            change["NewPassword"] = "abc";
+            var tooShort = await (await client.PostAsync("/account/changepassword", SiteFixture.Form(refused, change))).Content.ReadAsStringAsync();
+            Assert.Contains("The Password must be at least 5 characters long.", tooShort);
+
+            // The page that refused the password carries the token on.
+            change["token"] = Regex.Match(tooShort, "name=\"token\" value=\"([^\"]+)\"").Groups[1].Value;
+            change["NewPassword"] = "renewed1";
+            var changed = await (await client.PostAsync("/account/changepassword", SiteFixture.Form(tooShort, change))).Content.ReadAsStringAsync();
             Assert.Contains("Your password has been changed.", changed);
+
+            // The code is spent: an empty code no longer matches.
+            change["VerificationCode"] = "";
+            change["NewPassword"] = "stolen1";
+            Assert.Contains("Invalid verification code.", await (await client.PostAsync("/account/changepassword", SiteFixture.Form(changed, change))).Content.ReadAsStringAsync());
 
             var login = await LogIn(_site.Browser(followRedirects: false), "recover@account.test", "renewed1");
             Assert.Equal("/", login.Headers.Location.OriginalString);
+        }
+
+        [Fact]
+        public async Task FiveWrongCodesVoidTheCode()
+        {
+            await SiteFixture.PostFormAsync(_site.Browser(), "/account/register", "/account/register", Registration("guess@account.test", "7600001"));
+            var client = _site.Browser();
+            var page = await (await SiteFixture.PostFormAsync(client, "/account/recover", "/account/recover", new Dictionary<string, string> { ["Username"] = "guess@account.test" })).Content.ReadAsStringAsync();
+            var token = Regex.Match(page, "name=\"token\" value=\"([^\"]+)\"").Groups[1].Value;
+            var code = Regex.Match((await _site.MailsTo("guess@account.test", 2)).First(m => m.Contains("verification code")), "<strong>(\\d{6})</strong>").Groups[1].Value;
+
+            for (int i = 0; i < 5; i++)
+            {
+                var change = new Dictionary<string, string> { ["token"] = token, ["VerificationCode"] = code == "000000" ? "111111" : "000000", ["NewPassword"] = "guessed1" };
+                page = await (await client.PostAsync("/account/changepassword", SiteFixture.Form(page, change))).Content.ReadAsStringAsync();
+            }
+            Assert.Contains("Too many wrong codes", page);
+
+            var right = new Dictionary<string, string> { ["token"] = token, ["VerificationCode"] = code, ["NewPassword"] = "guessed1" };
+            Assert.Contains("Invalid verification code.", await (await client.PostAsync("/account/changepassword", SiteFixture.Form(page, right))).Content.ReadAsStringAsync());
+            Assert.Null(await _site.Get<NorlaRa.Infrastructure.Site.Customer.ICustomerService>().CustomerLogin("guess@account.test", "guessed1"));
         }
     }
 }

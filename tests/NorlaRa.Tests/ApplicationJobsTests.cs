@@ -2,6 +2,7 @@ using NorlaRa.Core.Helper;
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net.Http;
 using System.Text;
 using System.Text.Json;
@@ -81,27 +82,39 @@ namespace NorlaRa.Tests
         {
             var client = _site.Browser();
             await client.PostAsync("/application/selectpackage", new FormUrlEncodedContent(new Dictionary<string, string> { ["packageID"] = PackageID }));
-            var files = new[] { $"photo-{Guid.NewGuid():N}.jpg", $"photo-{Guid.NewGuid():N}.jpg" };
 
-            var first = await AddTraveller(client, "guest@travellers.test", "GST-1", 0, file: files[0]);
+            var first = await AddTraveller(client, "guest@travellers.test", "GST-1", 0, file: "photo.jpg");
             Assert.False(first.GetProperty("isError").GetBoolean());
             var applicationID = first.GetProperty("result")[0].GetProperty("applicationID").GetInt32();
             Assert.Contains("Hello, Tia", await client.GetStringAsync("/"));
 
-            var second = await AddTraveller(client, "guest@travellers.test", "GST-2", applicationID, isChild: true, file: files[1]);
+            // A file of the same name is kept apart; a file that is no image is refused.
+            var second = await AddTraveller(client, "guest@travellers.test", "GST-2", applicationID, isChild: true, file: "photo.jpg");
             Assert.Equal(2, second.GetProperty("result").GetArrayLength());
-            foreach (var file in files)
+            foreach (var tourist in second.GetProperty("result").EnumerateArray())
             {
-                var path = Path.Combine(Utility.RootPath, ApplicationFolders.CustomerDocument, file);
-                Assert.Equal("photo of GST-", File.ReadAllText(path).Substring(0, 13));
+                var path = Path.Combine(Utility.RootPath, ApplicationFolders.CustomerDocument, tourist.GetProperty("photograph").GetString());
+                Assert.Equal("photo of " + tourist.GetProperty("passportNumber").GetString(), File.ReadAllText(path));
                 File.Delete(path);
             }
+            var page = await AddTraveller(client, "guest@travellers.test", "GST-3", applicationID, file: "photo.html");
+            Assert.True(page.GetProperty("isError").GetBoolean());
 
             var duplicate = await AddTraveller(client, "guest@travellers.test", "GST-1", applicationID);
             Assert.True(duplicate.GetProperty("isError").GetBoolean());
             Assert.Contains("Passport Number alredy added.", duplicate.GetProperty("message").GetString());
 
-            var deleted = await client.PostAsync("/application/deletetourist", new FormUrlEncodedContent(new Dictionary<string, string> { ["touristID"] = second.GetProperty("result")[1].GetProperty("touristID").ToString() }));
+            // Another customer neither deletes these travellers nor adds to this application.
+            var touristID = second.GetProperty("result")[1].GetProperty("touristID").ToString();
+            var stranger = _site.Browser();
+            await StartApplication(stranger, "stranger@travellers.test", "STR-1");
+            var strangerPage = await stranger.GetStringAsync("/application/travelerinfo");
+            var refused = await stranger.PostAsync("/application/deletetourist", SiteFixture.Form(strangerPage, new Dictionary<string, string> { ["touristID"] = touristID }));
+            Assert.Equal("0", await refused.Content.ReadAsStringAsync());
+            var added = await AddTraveller(stranger, "stranger@travellers.test", "STR-2", applicationID);
+            Assert.Equal(new[] { "STR-1", "STR-2" }, added.GetProperty("result").EnumerateArray().Select(t => t.GetProperty("passportNumber").GetString()));
+
+            var deleted = await client.PostAsync("/application/deletetourist", SiteFixture.Form(await client.GetStringAsync("/application/travelerinfo"), new Dictionary<string, string> { ["touristID"] = touristID }));
             Assert.Equal("1", await deleted.Content.ReadAsStringAsync());
             var list = await client.GetStringAsync("/application/travelerinfo");
             Assert.Contains("<td>GST-1</td>", list);

@@ -64,7 +64,7 @@ document.addEventListener('DOMContentLoaded', function () {
         if (!id) {
             return;
         }
-        fetch('/application/deletetourist', { method: 'POST', body: new URLSearchParams({ touristID: id }) })
+        fetch('/application/deletetourist', { method: 'POST', body: new URLSearchParams({ touristID: id, __RequestVerificationToken: form.__RequestVerificationToken.value }) })
             .then(function (response) { return response.json(); })
             .then(function (count) {
                 if (count > 0) {
