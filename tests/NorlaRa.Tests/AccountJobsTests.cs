@@ -30,6 +30,17 @@ namespace NorlaRa.Tests
             return SiteFixture.PostFormAsync(client, "/account/login", "/account/login" + returnUrl, new Dictionary<string, string> { ["Username"] = username, ["Password"] = password });
         }
 
+        /// <summary>
+        /// Registers the customer, then asks for a code with the client: the change-password form, its token and the mailed code.
+        /// </summary>
+        private async Task<(string Form, string Token, string Code)> Recover(HttpClient client, string email, string mobile)
+        {
+            await SiteFixture.PostFormAsync(_site.Browser(), "/account/register", "/account/register", Registration(email, mobile));
+            var form = await (await SiteFixture.PostFormAsync(client, "/account/recover", "/account/recover", new Dictionary<string, string> { ["Username"] = email })).Content.ReadAsStringAsync();
+            var mail = (await _site.MailsTo(email, 2)).First(m => m.Contains("verification code"));
+            return (form, Regex.Match(form, "name=\"token\" value=\"([^\"]+)\"").Groups[1].Value, Regex.Match(mail, "<strong>(\\d{6})</strong>").Groups[1].Value);
+        }
+
         [Fact]
         public async Task RegisteringSignsInAndMailsAWelcome()
         {
@@ -91,13 +102,8 @@ namespace NorlaRa.Tests
         [Fact]
         public async Task RecoverMailsACodeThatAloneChangesThePassword()
         {
-            await SiteFixture.PostFormAsync(_site.Browser(), "/account/register", "/account/register", Registration("recover@account.test", "7500001"));
             var client = _site.Browser();
-
-            var form = await (await SiteFixture.PostFormAsync(client, "/account/recover", "/account/recover", new Dictionary<string, string> { ["Username"] = "recover@account.test" })).Content.ReadAsStringAsync();
-            var token = Regex.Match(form, "name=\"token\" value=\"([^\"]+)\"").Groups[1].Value;
-            var mail = (await _site.MailsTo("recover@account.test", 2)).First(m => m.Contains("verification code"));
-            var code = Regex.Match(mail, "<strong>(\\d{6})</strong>").Groups[1].Value;
+            var (form, token, code) = await Recover(client, "recover@account.test", "7500001");
             Assert.Equal(6, code.Length);
 
             var change = new Dictionary<string, string> { ["token"] = token, ["VerificationCode"] = code == "000000" ? "111111" : "000000", ["NewPassword"] = "renewed1" };
@@ -128,11 +134,8 @@ namespace NorlaRa.Tests
         [Fact]
         public async Task FiveWrongCodesVoidTheCode()
         {
-            await SiteFixture.PostFormAsync(_site.Browser(), "/account/register", "/account/register", Registration("guess@account.test", "7600001"));
             var client = _site.Browser();
-            var page = await (await SiteFixture.PostFormAsync(client, "/account/recover", "/account/recover", new Dictionary<string, string> { ["Username"] = "guess@account.test" })).Content.ReadAsStringAsync();
-            var token = Regex.Match(page, "name=\"token\" value=\"([^\"]+)\"").Groups[1].Value;
-            var code = Regex.Match((await _site.MailsTo("guess@account.test", 2)).First(m => m.Contains("verification code")), "<strong>(\\d{6})</strong>").Groups[1].Value;
+            var (page, token, code) = await Recover(client, "guess@account.test", "7600001");
 
             for (int i = 0; i < 5; i++)
             {
