@@ -9,5 +9,5 @@ dotnet stubs/SqlServer/bin/Debug/net10.0/SqlServer.dll --port 14330 Database/*.s
 dotnet stubs/PaymentGateway/bin/Debug/net10.0/PaymentGateway.dll --urls http://127.0.0.1:5081 &
 /usr/bin/python3 -m aiosmtpd -n -l 127.0.0.1:2525 &
 sleep 2
-cd 001_NorlaRaControllers
+cd NorlaRa
 dotnet run --no-build --urls http://127.0.0.1:5080
