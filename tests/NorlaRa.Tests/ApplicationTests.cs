@@ -16,14 +16,14 @@ namespace NorlaRa.Tests
     /// Travellers, preview, payment through the gateway stand-in, completion and tracking, over HTTP.
     /// </summary>
     [Collection("site")]
-    public class ApplicationJobsTests
+    public class ApplicationTests
     {
         // The seeded 60 days UAE package: 650 an adult, 450 a child.
         private const string PackageID = "2";
 
         private readonly SiteFixture _site;
 
-        public ApplicationJobsTests(SiteFixture site)
+        public ApplicationTests(SiteFixture site)
         {
             _site = site;
         }

@@ -11,11 +11,11 @@ namespace NorlaRa.Tests
     /// Register, log in, log out and recover the password, over HTTP, with the mails they send.
     /// </summary>
     [Collection("site")]
-    public class AccountJobsTests
+    public class AccountTests
     {
         private readonly SiteFixture _site;
 
-        public AccountJobsTests(SiteFixture site)
+        public AccountTests(SiteFixture site)
         {
             _site = site;
         }

@@ -13,11 +13,11 @@ namespace NorlaRa.Tests
     /// Home page pickers, packages, choosing a package, contact form and newsletter, over HTTP.
     /// </summary>
     [Collection("site")]
-    public class HomeJobsTests
+    public class HomeTests
     {
         private readonly SiteFixture _site;
 
-        public HomeJobsTests(SiteFixture site)
+        public HomeTests(SiteFixture site)
         {
             _site = site;
         }
