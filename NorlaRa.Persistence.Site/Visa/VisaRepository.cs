@@ -39,7 +39,7 @@ namespace NorlaRa.Persistence.Site.Visa
                 viewModel.CountryDetail = multi.ReadFirstOrDefault<Domain.Site.Models.Country.CountryDetailModel>();
                 viewModel.VisaPackages = multi.Read<VisaPackageModel>(true).AsList();
                 return viewModel;
-            };
+            }
         }
 
         public async Task<VisaApplicationViewModel> GetApplicationDetails(int customerID, int packageID)
@@ -59,7 +59,7 @@ namespace NorlaRa.Persistence.Site.Visa
                 viewModel.Tourists = multi.Read<TouristModel>(true).AsList();
                 viewModel.VisaApplicationPackage = multi.ReadFirstOrDefault<VisaApplicationPackageModel>();
                 return viewModel;
-            };
+            }
         }
 
         public async Task<List<TouristModel>> InsertApplicationDetails(int customerID,int applicationID, string json)

@@ -18,17 +18,17 @@ namespace NorlaRa.WebUtility.Modules
     public class ApplicationModule : Autofac.Module
     {
 
-        public static IConfiguration configuration;
-        public ApplicationModule(IConfiguration _configuration)
+        private readonly IConfiguration _configuration;
+        public ApplicationModule(IConfiguration configuration)
         {
-            configuration = _configuration;
+            _configuration = configuration;
         }
 
         protected override void Load(ContainerBuilder builder)
         {
 
             builder.Register(ctx =>
-                new SqlConnectionProvider(configuration.GetConnectionString("NorlaRaConnection"))
+                new SqlConnectionProvider(_configuration.GetConnectionString("NorlaRaConnection"))
                 ).As<ISqlConnectionProvider>().SingleInstance();
 
 

@@ -203,7 +203,7 @@ namespace NorlaRa.Controllers
                 var application = await _visaService.GetApplicationNotificationDetails(networkPayment.ApplicationID);
                 _notificationHelper.VisaApplication(application);
             }
-            var isSuccess = await _visaService.PaymentResponse(networkPayment);
+            await _visaService.PaymentResponse(networkPayment);
             return RedirectToAction("complete", "application", new { id = networkPayment.ApplicationID.EncryptText() });
         }
 

@@ -50,7 +50,7 @@ namespace NorlaRa.WebUtility.Services.Authentication
             await _httpContextAccessor.HttpContext.SignOutAsync("Cookies");
         }
 
-        public CustomerModel GetAuthenticatedAdminUser()
+        public CustomerModel GetAuthenticatedCustomer()
         {
             if (_cachedCustomer != null)
             {
@@ -65,35 +65,35 @@ namespace NorlaRa.WebUtility.Services.Authentication
             CustomerModel customer = new CustomerModel();
             //create user from claims
             //id
-            var customerIdClaim = authenticateResult.Principal.FindFirst(
+            var customerClaim = authenticateResult.Principal.FindFirst(
                 claim => claim.Type == ClaimTypes.NameIdentifier &&
                 claim.Issuer.Equals(AuthenticationDefaults.ClaimsIssuer,
                     StringComparison.OrdinalIgnoreCase));
-            if (customerIdClaim != null)
+            if (customerClaim != null)
             {
-                customer.CustomerID = Convert.ToInt32(customerIdClaim.Value);
+                customer.CustomerID = Convert.ToInt32(customerClaim.Value);
             }
 
             //full name
-            customerIdClaim = authenticateResult.Principal.FindFirst(
+            customerClaim = authenticateResult.Principal.FindFirst(
                 claim => claim.Type == ClaimTypes.Name &&
                 claim.Issuer.Equals(AuthenticationDefaults.ClaimsIssuer,
                     StringComparison.OrdinalIgnoreCase));
-            if (customerIdClaim != null)
+            if (customerClaim != null)
             {
-                var arrName = customerIdClaim.Value.Split(' ', 2);
-                customer.FirstName = arrName.Length > 0 ? arrName[0] : "";
-                customer.LastName = arrName.Length > 1 ? arrName[1] : "";
+                var nameParts = customerClaim.Value.Split(' ', 2);
+                customer.FirstName = nameParts.Length > 0 ? nameParts[0] : "";
+                customer.LastName = nameParts.Length > 1 ? nameParts[1] : "";
             }
           
             //email
-            customerIdClaim = authenticateResult.Principal.FindFirst(
+            customerClaim = authenticateResult.Principal.FindFirst(
                 claim => claim.Type == ClaimTypes.Email &&
                 claim.Issuer.Equals(AuthenticationDefaults.ClaimsIssuer,
                     StringComparison.OrdinalIgnoreCase));
-            if (customerIdClaim != null)
+            if (customerClaim != null)
             {
-                customer.EmailId = customerIdClaim.Value;
+                customer.EmailId = customerClaim.Value;
             }
   
             _cachedCustomer = customer;

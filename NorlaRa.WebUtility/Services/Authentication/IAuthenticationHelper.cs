@@ -7,7 +7,7 @@ namespace NorlaRa.WebUtility.Services.Authentication
     {
         Task SignIn(CustomerModel customer, bool isPersistent);
         Task SignOut();
-        CustomerModel GetAuthenticatedAdminUser();
+        CustomerModel GetAuthenticatedCustomer();
         bool IsUserAuthenticated { get; }
         int CustomerID { get; }
     }
