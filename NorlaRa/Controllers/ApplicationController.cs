@@ -143,7 +143,6 @@ namespace NorlaRa.Controllers
 
         [Authorize]
         [HttpPost]
-        [ValidateAntiForgeryToken]
         public async Task<IActionResult> DeleteTourist(int touristID)
         {
             // Only a traveller of the customer's own application, as the traveller page lists them.

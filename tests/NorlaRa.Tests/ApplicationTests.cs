@@ -82,6 +82,7 @@ namespace NorlaRa.Tests
         {
             var client = _site.Browser();
             await client.PostAsync("/application/selectpackage", new FormUrlEncodedContent(new Dictionary<string, string> { ["packageID"] = PackageID }));
+            var pageBeforeSignIn = await client.GetStringAsync("/application/travelerinfo");
 
             var first = await AddTraveller(client, "guest@travellers.test", "GST-1", 0, file: "photo.jpg");
             Assert.False(first.GetProperty("isError").GetBoolean());
@@ -114,7 +115,7 @@ namespace NorlaRa.Tests
             var added = await AddTraveller(stranger, "stranger@travellers.test", "STR-2", applicationID);
             Assert.Equal(new[] { "STR-1", "STR-2" }, added.GetProperty("result").EnumerateArray().Select(t => t.GetProperty("passportNumber").GetString()));
 
-            var deleted = await client.PostAsync("/application/deletetourist", SiteFixture.Form(await client.GetStringAsync("/application/travelerinfo"), new Dictionary<string, string> { ["touristID"] = touristID }));
+            var deleted = await client.PostAsync("/application/deletetourist", SiteFixture.Form(pageBeforeSignIn, new Dictionary<string, string> { ["touristID"] = touristID }));
             Assert.Equal("1", await deleted.Content.ReadAsStringAsync());
             var list = await client.GetStringAsync("/application/travelerinfo");
             Assert.Contains("<td>GST-1</td>", list);
